@@ -56,7 +56,7 @@ namespace GALMEREX.NET
             DescPosition = DescPosition + (_Spacing.Height / 2);
 
             // Only add the button if can be controlled
-            if (Monitor.ListOfControls.Count > 0)
+            if ((Monitor.ListOfControls != null) && (Monitor.ListOfControls.Count > 0))
             {
                 // On a DVA the settings can be committed to flash, so Save appears next to
                 // Identify. Save stays disabled until the monitor reports a change.
@@ -205,7 +205,7 @@ namespace GALMEREX.NET
             // Define the labels
             // Left hand label
             Label lbLeft = new Label() { Location = new Point(_XPosition, YPos), Size = new Size(DisplayWdt, DisplayHgt), 
-                                ForeColor = Layout.GetItemColour(Layout.ScreenItem.MIDDLE_PANEL, Layout.ItemComponent.TEXT), 
+                                ForeColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.MIDDLE_PANEL, GALMEREX.NET.Layout.ItemComponent.TEXT), 
                                 BackColor = Color.Transparent, Font = _BackgroundControl.TextFont, Visible = true };
 
             if (SingleOnly)
@@ -264,7 +264,7 @@ namespace GALMEREX.NET
             {
                 // Right hand label
                 Label lbRight = new Label() { Location = new Point((_XPosition *2)+ DisplayWdt2, YPos), Size = new Size(DisplayWdt, DisplayHgt), 
-                                ForeColor =  Layout.GetItemColour(Layout.ScreenItem.MIDDLE_PANEL, Layout.ItemComponent.TEXT),
+                                ForeColor =  GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.MIDDLE_PANEL, GALMEREX.NET.Layout.ItemComponent.TEXT),
                                 BackColor = Color.Transparent, Font = _BackgroundControl.TextFont, Visible = true };
 
                 // Text to be displayed
@@ -384,7 +384,7 @@ namespace GALMEREX.NET
         /// </summary>
         private void Identify(Object Sender, EventArgs EArgs)
         {
-            Boolean bResult;
+            int bResult;
 
             WinMonitors.PhysicalMonitor Monitor = _BackgroundControl.CurrentMonitor;
 

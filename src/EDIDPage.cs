@@ -65,11 +65,11 @@ namespace GALMEREX.NET
                                                 _BackgroundControl.TheData.GetDongleName(Monitor.hPhysicalMonitor, false)),
                                 ref DescPosition);
 
-                DescPosition = DescPosition + Layout.GetItemInt(Layout.ScreenItem.GENERAL, Layout.ItemComponent.CONTROL_SPACING);
+                DescPosition = DescPosition + GALMEREX.NET.Layout.GetItemInt(GALMEREX.NET.Layout.ScreenItem.GENERAL, GALMEREX.NET.Layout.ItemComponent.CONTROL_SPACING);
 
                 AddButton(Monitor, "Clone", ref DescPosition, ButtonType.CONTROL, new EventHandler(ReadEDID));
 
-                DescPosition = DescPosition + Layout.GetItemInt(Layout.ScreenItem.GENERAL, Layout.ItemComponent.CONTROL_SPACING);
+                DescPosition = DescPosition + GALMEREX.NET.Layout.GetItemInt(GALMEREX.NET.Layout.ScreenItem.GENERAL, GALMEREX.NET.Layout.ItemComponent.CONTROL_SPACING);
                 
                 this.Invalidate();
             }
@@ -116,7 +116,7 @@ namespace GALMEREX.NET
             // Define the labels
             // Left hand label
             Label lbLeft = new Label() { Location = new Point(_XPosition, YPos), Size = new Size(DisplayWdt, DisplayHgt),
-                                        ForeColor = Layout.GetItemColour(Layout.ScreenItem.MIDDLE_PANEL, Layout.ItemComponent.TEXT), 
+                                        ForeColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.MIDDLE_PANEL, GALMEREX.NET.Layout.ItemComponent.TEXT), 
                                         BackColor = Color.Transparent, Font = _BackgroundControl.TextFont, Visible = true };
 
 
@@ -180,7 +180,7 @@ namespace GALMEREX.NET
             {
                 // Right hand label
                 Label lbRight = new Label() { Location = new Point(_XPosition *2 + DisplayWdt2, YPos), Size = new Size(DisplayWdt, DisplayHgt), 
-                                                ForeColor = Layout.GetItemColour(Layout.ScreenItem.MIDDLE_PANEL, Layout.ItemComponent.TEXT), 
+                                                ForeColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.MIDDLE_PANEL, GALMEREX.NET.Layout.ItemComponent.TEXT), 
                                                 BackColor = Color.Transparent, Font = _BackgroundControl.TextFont, Visible = true };
 
                 // Text to be displayed

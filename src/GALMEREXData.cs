@@ -460,7 +460,7 @@ namespace GALMEREX.NET
         /// Records the current value before writing, so RestoreSavedVCP can undo it; NewDataSet
         /// starts a fresh undo group.
         /// </summary>
-        public void SaveSetVCP(WinMonitors.PhysicalMonitor M, Byte Code, int Value, bool NewDataSet)
+        public int SaveSetVCP(WinMonitors.PhysicalMonitor M, Byte Code, int Value, bool NewDataSet)
         {
             if (NewDataSet)
                 LastSetVCP.Clear();
@@ -477,7 +477,7 @@ namespace GALMEREX.NET
                 M.HasChanged = true;
             
             SetVCPData(M.hPhysicalMonitor, Code, Value);
-            UpdateExistingControl(M, Code, Value);
+            return UpdateExistingControl(M, Code, Value);
         }
 
         /// <summary>

@@ -54,8 +54,8 @@ namespace GALMEREX.NET {
             Stream buffer;
             Bitmap bmp;
             Rectangle r;
-            Color C = Layout.GetItemColour(Layout.ScreenItem.LEFT_PANEL, Layout.ItemComponent.TEXT);
-            int margin = Layout.GetItemInt(Layout.ScreenItem.LEFT_PANEL, Layout.ItemComponent.CONTROL_SPACING);
+            Color C = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.LEFT_PANEL, GALMEREX.NET.Layout.ItemComponent.TEXT);
+            int margin = GALMEREX.NET.Layout.GetItemInt(GALMEREX.NET.Layout.ScreenItem.LEFT_PANEL, GALMEREX.NET.Layout.ItemComponent.CONTROL_SPACING);
             Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
 
             buffer = thisExe.GetManifestResourceStream("GALMEREX.NET.Images.logo.png");
@@ -115,7 +115,7 @@ namespace GALMEREX.NET {
 
             buffer = thisExe.GetManifestResourceStream("GALMEREX.NET.Images.monitor.png");
             bmp = new Bitmap(buffer);
-            r = Layout.GetItemRectangle(_BackgroundControl, Layout.ScreenItem.MONITORS);
+            r = GALMEREX.NET.Layout.GetItemRectangle(_BackgroundControl, GALMEREX.NET.Layout.ScreenItem.MONITORS);
 
             MonitorsIcon = new PictureBox() {
                 Name = "Monitors",
@@ -144,14 +144,14 @@ namespace GALMEREX.NET {
                 Height = h,
                 TextAlign = ContentAlignment.MiddleCenter,
                 Text = buttonText,
-                ForeColor = Layout.GetItemColour(Layout.ScreenItem.NAV_BUTTON, Layout.ItemComponent.FOREGROUND),
-                BackColor = Layout.GetItemColour(Layout.ScreenItem.NAV_BUTTON, Layout.ItemComponent.BACKGROUND),
+                ForeColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON, GALMEREX.NET.Layout.ItemComponent.FOREGROUND),
+                BackColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON, GALMEREX.NET.Layout.ItemComponent.BACKGROUND),
                 Font = new Font(_BackgroundControl.TextFont, FontStyle.Bold),
                 FlatStyle = FlatStyle.Flat,
                 AutoSize = true,
                 Visible = true
             };
-            MonitorsUpButton.FlatAppearance.BorderColor = Layout.GetItemColour(Layout.ScreenItem.NAV_BUTTON, Layout.ItemComponent.BORDER);
+            MonitorsUpButton.FlatAppearance.BorderColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON, GALMEREX.NET.Layout.ItemComponent.BORDER);
             MonitorsUpButton.FlatAppearance.BorderSize = 1;
             MonitorsUpButton.Click += DecrementMonitor;
 
@@ -161,15 +161,15 @@ namespace GALMEREX.NET {
                 Height = h,
                 TextAlign = ContentAlignment.MiddleCenter,
                 Text = buttonText,
-                ForeColor = Layout.GetItemColour(Layout.ScreenItem.NAV_BUTTON, Layout.ItemComponent.FOREGROUND),
-                BackColor = Layout.GetItemColour(Layout.ScreenItem.NAV_BUTTON, Layout.ItemComponent.BACKGROUND),
+                ForeColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON, GALMEREX.NET.Layout.ItemComponent.FOREGROUND),
+                BackColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON, GALMEREX.NET.Layout.ItemComponent.BACKGROUND),
 
                 Font = new Font(_BackgroundControl.TextFont, FontStyle.Bold),
                 FlatStyle = FlatStyle.Flat,
                 AutoSize = true,
                 Visible = true
             };
-            MonitorsDownButton.FlatAppearance.BorderColor = Layout.GetItemColour(Layout.ScreenItem.NAV_BUTTON, Layout.ItemComponent.BORDER);
+            MonitorsDownButton.FlatAppearance.BorderColor = GALMEREX.NET.Layout.GetItemColour(GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON, GALMEREX.NET.Layout.ItemComponent.BORDER);
             MonitorsDownButton.FlatAppearance.BorderSize = 1;
             MonitorsDownButton.Click += IncrementMonitor;
             Controls.Add(MonitorsUpButton);
@@ -179,7 +179,7 @@ namespace GALMEREX.NET {
 
             buffer = thisExe.GetManifestResourceStream("GALMEREX.NET.Images.monitorEDID.png");
             bmp = new Bitmap(buffer);
-            r = Layout.GetItemRectangle(_BackgroundControl, Layout.ScreenItem.WEBSITE);
+            r = GALMEREX.NET.Layout.GetItemRectangle(_BackgroundControl, GALMEREX.NET.Layout.ScreenItem.WEBSITE);
 
             EDIDIcon = new PictureBox() {
                 Name = "EDID",
@@ -202,7 +202,7 @@ namespace GALMEREX.NET {
             
             buffer = thisExe.GetManifestResourceStream("GALMEREX.NET.Images.www.png");
             bmp = new Bitmap(buffer);
-            r = Layout.GetItemRectangle(_BackgroundControl, Layout.ScreenItem.WEBSITE);
+            r = GALMEREX.NET.Layout.GetItemRectangle(_BackgroundControl, GALMEREX.NET.Layout.ScreenItem.WEBSITE);
 
             WebIcon = new PictureBox() {
                 Name = "Web",
@@ -243,13 +243,13 @@ namespace GALMEREX.NET {
         /// </summary>
         public void RepositionLayout() {
 
-            int monitorOffset = Layout.GetItemInt(Layout.ScreenItem.LEFT_PANEL, Layout.ItemComponent.MENU_LINE_SPACING);
+            int monitorOffset = GALMEREX.NET.Layout.GetItemInt(GALMEREX.NET.Layout.ScreenItem.LEFT_PANEL, GALMEREX.NET.Layout.ItemComponent.MENU_LINE_SPACING);
 
-            Rectangle r = Layout.GetItemRectangle(_BackgroundControl, Layout.ScreenItem.LEFT_PANEL);
+            Rectangle r = GALMEREX.NET.Layout.GetItemRectangle(_BackgroundControl, GALMEREX.NET.Layout.ScreenItem.LEFT_PANEL);
             this.Location = new Point(r.Left, r.Top);
             this.Size = new Size(r.Width, r.Height);
 
-            Rectangle P = Layout.GetItemRectangle(_BackgroundControl, Layout.ScreenItem.MENU);
+            Rectangle P = GALMEREX.NET.Layout.GetItemRectangle(_BackgroundControl, GALMEREX.NET.Layout.ScreenItem.MENU);
             if(Lines.Count==2){
                 int m1 = monitorOffset;
                 int m2 = monitorOffset*3;
@@ -284,10 +284,10 @@ namespace GALMEREX.NET {
                     MonitorsUpButton.Visible = true;
                     MonitorsUpButton.Location = new Point(P.Right + 40, P.Top + (MonitorsIcon.Height - MonitorsLabel.Height) / 2);
                     // Previous is greyed out and disabled while the first monitor is at the top.
-                    Layout.ScreenItem s = FirstItem==0?Layout.ScreenItem.NAV_BUTTON_INACTIVE:Layout.ScreenItem.NAV_BUTTON;
-                    MonitorsUpButton.ForeColor = Layout.GetItemColour(s, Layout.ItemComponent.FOREGROUND);
-                    MonitorsUpButton.BackColor = Layout.GetItemColour(s, Layout.ItemComponent.BACKGROUND);
-                    MonitorsUpButton.FlatAppearance.BorderColor = Layout.GetItemColour(s, Layout.ItemComponent.BACKGROUND);
+                    Layout.ScreenItem s = FirstItem==0?GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON_INACTIVE:GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON;
+                    MonitorsUpButton.ForeColor = GALMEREX.NET.Layout.GetItemColour(s, GALMEREX.NET.Layout.ItemComponent.FOREGROUND);
+                    MonitorsUpButton.BackColor = GALMEREX.NET.Layout.GetItemColour(s, GALMEREX.NET.Layout.ItemComponent.BACKGROUND);
+                    MonitorsUpButton.FlatAppearance.BorderColor = GALMEREX.NET.Layout.GetItemColour(s, GALMEREX.NET.Layout.ItemComponent.BACKGROUND);
                     MonitorsUpButton.Enabled = FirstItem == 0 ? false : true;
                     P.Y += monitorOffset;
                 }
@@ -343,10 +343,10 @@ namespace GALMEREX.NET {
                     MonitorsDownButton.Location = new Point(P.Right + 40, P.Top + (MonitorsIcon.Height - MonitorsLabel.Height) / 2);
                     // Next stays inactive once the window reaches the last monitor, using the same
                     // bound as Enabled below.
-                    Layout.ScreenItem s = FirstItem + AvailableItemCount + 1 >= MonitorMenu.Count ? Layout.ScreenItem.NAV_BUTTON_INACTIVE : Layout.ScreenItem.NAV_BUTTON;
-                    MonitorsDownButton.ForeColor = Layout.GetItemColour(s, Layout.ItemComponent.FOREGROUND);
-                    MonitorsDownButton.BackColor = Layout.GetItemColour(s, Layout.ItemComponent.BACKGROUND);
-                    MonitorsDownButton.FlatAppearance.BorderColor = Layout.GetItemColour(s, Layout.ItemComponent.BACKGROUND);
+                    Layout.ScreenItem s = FirstItem + AvailableItemCount + 1 >= MonitorMenu.Count ? GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON_INACTIVE : GALMEREX.NET.Layout.ScreenItem.NAV_BUTTON;
+                    MonitorsDownButton.ForeColor = GALMEREX.NET.Layout.GetItemColour(s, GALMEREX.NET.Layout.ItemComponent.FOREGROUND);
+                    MonitorsDownButton.BackColor = GALMEREX.NET.Layout.GetItemColour(s, GALMEREX.NET.Layout.ItemComponent.BACKGROUND);
+                    MonitorsDownButton.FlatAppearance.BorderColor = GALMEREX.NET.Layout.GetItemColour(s, GALMEREX.NET.Layout.ItemComponent.BACKGROUND);
                     MonitorsDownButton.Enabled = FirstItem + AvailableItemCount + 1 < MonitorMenu.Count ? true : false;
                     P.Y += monitorOffset;
                 }
@@ -413,7 +413,7 @@ namespace GALMEREX.NET {
                 string n = _MonitorData.GetMonitorName(m.hPhysicalMonitor, true);
                 Label a = new Label() {
                     Text = cntr.ToString() + ": " + n,
-                    Size = new Size(Layout.GetItemInt(Layout.ScreenItem.LEFT_PANEL, Layout.ItemComponent.LABEL_WIDTH), Layout.GetItemInt(Layout.ScreenItem.LEFT_PANEL, Layout.ItemComponent.LABEL_HEIGHT)),
+                    Size = new Size(GALMEREX.NET.Layout.GetItemInt(GALMEREX.NET.Layout.ScreenItem.LEFT_PANEL, GALMEREX.NET.Layout.ItemComponent.LABEL_WIDTH), GALMEREX.NET.Layout.GetItemInt(GALMEREX.NET.Layout.ScreenItem.LEFT_PANEL, GALMEREX.NET.Layout.ItemComponent.LABEL_HEIGHT)),
                     ForeColor = Color.White,
                     BackColor = Color.Transparent,
                     Font = _MenuFont,

@@ -28,7 +28,7 @@ namespace GALMEREX.NET
 	/// </summary>
 	class Layout
 	{
-		public enum ScreenItem { GENERAL, ALL_PANELS, LEFT_PANEL,MIDDLE_PANEL,RIGHT_PANEL, BUTTON, DISABLED_BUTTON, NAV_BUTTON, LOGO, COMPANY_LOGO, MENU, DASHBOARD, MONITORS, TEST,WEBSITE };
+		public enum ScreenItem { GENERAL, ALL_PANELS, LEFT_PANEL,MIDDLE_PANEL,RIGHT_PANEL, BUTTON, DISABLED_BUTTON, NAV_BUTTON, NAV_BUTTON_INACTIVE, LOGO, COMPANY_LOGO, MENU, DASHBOARD, MONITORS, TEST,WEBSITE };
 		public enum ItemComponent { BACKGROUND, FOREGROUND, BORDER, SEPARATION, SPIKE_SIZE, MENU_LINE_SPACING, LABEL_WIDTH, LABEL_HEIGHT,TITLE, TEXT, DISABLED_TEXT,CONTROL_SPACING,
 										PANEL_HEIGHT, PANEL_WIDTH, GREEN_ICON, PURPLE_ICON, YELLOW_ICON, BLUE_ICON, HELP_BACKGROUND };
 
@@ -124,6 +124,14 @@ namespace GALMEREX.NET
 					{
 						case ItemComponent.BORDER: return (Color.FromArgb(220,255,255,255));
 						case ItemComponent.BACKGROUND: return (Color.FromArgb(220,255,255,255));
+						case ItemComponent.FOREGROUND: return (Color.FromArgb(220,57,57,57));
+					}
+					break;
+				// A greyed navigation button, at the end of the list it scrolls
+				case ScreenItem.NAV_BUTTON_INACTIVE:
+					switch(Component)
+					{
+						case ItemComponent.BACKGROUND: return (Color.FromArgb(220,127,127,127));
 						case ItemComponent.FOREGROUND: return (Color.FromArgb(220,57,57,57));
 					}
 					break;

@@ -46,9 +46,8 @@ namespace GALMEREX.NET
                 _Page = 0;
             }            
             Controls.Clear();
-            // The title reads EDIDInfo before the null and count checks below, so an empty or null
-            // list, or an index past its end, throws here.
-            AddTitle(M, _BackgroundControl.TheData.EDIDInfo[_DisplayedEDID].Name, ref Position);
+            // With no EDID read there is no name to show, so the page keeps its own title.
+            AddTitle(M, _BackgroundControl.TheData.EDIDInfo.Count > 0 ? _BackgroundControl.TheData.EDIDInfo[_DisplayedEDID].Name : Text, ref Position);
             // The block-cycling button appears only when there are at least two blocks.
             if (_BackgroundControl.TheData.EDIDInfo != null && _BackgroundControl.TheData.EDIDInfo.Count > 1)
             {
@@ -110,9 +109,6 @@ namespace GALMEREX.NET
             if (!HasEEDID)
             {
                 DisplayedText = "There is no EDID for this monitor.";
-                // Returns before any label or button is added, so the message is never shown and
-                // the page has only its title.
-                return;
             }
             else
             {

@@ -428,12 +428,12 @@ namespace GALMEREX.NET
                 }
 
                 Code = Convert.ToByte(GALMEREXData.VCPCodes.GREEN_GAIN);
-                // The final true/false argument is passed as true for green and red and false for
-                // blue, so the three gains are not treated alike by SaveSetVCP.
+                // Only the green write starts a new undo group; red and blue join it, so an undo
+                // restores all three gains.
                 ParentPanel._BackgroundControl.TheData.SaveSetVCP(CurrentMonitor, Code, CurGreen, true);
 
                 Code = Convert.ToByte(GALMEREXData.VCPCodes.RED_GAIN);
-                ParentPanel._BackgroundControl.TheData.SaveSetVCP(CurrentMonitor, Code, RedToPut, true);
+                ParentPanel._BackgroundControl.TheData.SaveSetVCP(CurrentMonitor, Code, RedToPut, false);
 
                 Code = Convert.ToByte(GALMEREXData.VCPCodes.BLUE_GAIN);
                 ParentPanel._BackgroundControl.TheData.SaveSetVCP(CurrentMonitor, Code, BlueToPut, false);

@@ -37,7 +37,7 @@ namespace GALMEREX.NET
                                                 _BackgroundControl.TheData.GetDongleName(Monitor.hPhysicalMonitor, true)),
                                 ref DescPosition);
                 
-                DescPosition = DescPosition + Layout.GetItemInt(Layout.ScreenItem.GENERAL, Layout.ItemComponent.CONTROL_SPACING);
+                DescPosition = DescPosition + GALMEREX.NET.Layout.GetItemInt(GALMEREX.NET.Layout.ScreenItem.GENERAL, GALMEREX.NET.Layout.ItemComponent.CONTROL_SPACING);
                 AddButton(Monitor, "Restore", ref DescPosition, ButtonType.CONTROL, new EventHandler(Restore));
             }
             else

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Threading;
 using System.Security.Cryptography;
-using WinMonitors;
+using static GALMEREX.NET.WinMonitors;
 using GALMEREX.NET;
 namespace GALMEREX.NET
 {
@@ -42,6 +42,7 @@ namespace GALMEREX.NET
 
         public TransparentTabPage(string Title, TransparentTabControl Control, GALMEREXForm BackgroundControl) 
         {
+            Text = Title;
             _TabControl = Control;
             _FillColour = _TabControl.FillColour;
             _BackgroundControl = BackgroundControl;
