@@ -13,7 +13,7 @@ if [ -z "${DISPLAY:-}" ]; then
   export DISPLAY=:$n
   Xvfb "$DISPLAY" -screen 0 1920x1080x24 -nolisten tcp & xvfb=$!
   trap 'kill $xvfb' EXIT
-  sleep 2
+  for i in $(seq 50); do [ -e /tmp/.X11-unix/X$n ] && break; sleep 0.2; done
   echo "Xvfb display $DISPLAY"
 fi
 case "${1:-}" in

@@ -37,15 +37,29 @@ namespace GALMEREX.NET.Tests
             Assert.Empty(Codes);
         }
 
-        [Fact]
-        public void ScanFindsEachMonitorWithItsControlsAndFirmware()
+        /// <summary>
+        /// A scan of the sample monitors, as the form makes it.
+        /// </summary>
+        static void Scanned(System.Action<GALMEREXData> Test)
         {
             FormTest.UseMonitors();
             GALMEREXData Data = new GALMEREXData(delegate { });
             try
             {
                 Data.ScanMonitors();
+                Test(Data);
+            }
+            finally
+            {
+                Data.Dispose();
+            }
+        }
 
+        [Fact]
+        public void ScanFindsEachMonitorWithItsControlsAndFirmware()
+        {
+            Scanned(Data =>
+            {
                 Assert.Equal(new[] { "WelveNix DVA Monitor", "Ordinary LCD Monitor", "Legacy VGA Display" }, Data.ListOfPhysicalMonitors.Select(M => M.MonitorName));
                 WinMonitors.PhysicalMonitor DVA = Data.ListOfPhysicalMonitors[0];
                 Assert.Equal("2.1.0", DVA.FirmwareVersion);
@@ -63,21 +77,14 @@ namespace GALMEREX.NET.Tests
                 Assert.Equal(9, Ordinary.ListOfControls.Count);
                 Assert.Null(Data.ListOfPhysicalMonitors[2].ListOfControls);
                 Assert.Equal(-1, Data.GetVCPData(Data.ListOfPhysicalMonitors[2].hPhysicalMonitor, 0x10, ref Value, ref Max));
-            }
-            finally
-            {
-                Data.Dispose();
-            }
+            });
         }
 
         [Fact]
         public void GetAllEDIDsDecodesTheRegistryEDIDOfEachMonitor()
         {
-            FormTest.UseMonitors();
-            GALMEREXData Data = new GALMEREXData(delegate { });
-            try
+            Scanned(Data =>
             {
-                Data.ScanMonitors();
                 Data.GetAllEDIDs();
 
                 Assert.Equal(3, Data.EDIDInfo.Count);
@@ -87,11 +94,7 @@ namespace GALMEREX.NET.Tests
                 Assert.Contains("Horizontal Active: 1920 pixels.", Lines);
                 Assert.Contains("Max pixel clock: 170MHz.", Lines);
                 Assert.Contains("for Ordinary LCD Monitor.", string.Join("", Data.EDIDInfo[1].Data));
-            }
-            finally
-            {
-                Data.Dispose();
-            }
+            });
         }
     }
 }

@@ -22,6 +22,14 @@ namespace GALMEREX.NET.Tests
 
         string Details { get { return Texts(Part<TabPage>("DetailsPage")); } }
 
+        /// <summary>
+        /// The DVA's red, green and blue gains.
+        /// </summary>
+        int[] Gains()
+        {
+            return new[] { Read(Monitor(0), GALMEREXData.VCPCodes.RED_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.GREEN_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.BLUE_GAIN) };
+        }
+
         [Fact]
         public void XYWritesTheHorizontalAndVerticalPositions()
         {
@@ -44,7 +52,7 @@ namespace GALMEREX.NET.Tests
 
             Slide(Open("BrightnessPanel", "Brightness", "BrightnessTrack"), 70);
 
-            Assert.Equal(new[] { 60, 70, 50 }, new[] { Read(Monitor(0), GALMEREXData.VCPCodes.RED_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.GREEN_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.BLUE_GAIN) });
+            Assert.Equal(new[] { 60, 70, 50 }, Gains());
             Assert.Contains("Brightness: \n70", Details);
         }
 
@@ -68,12 +76,12 @@ namespace GALMEREX.NET.Tests
 
             Slide(Warmth, 1);
 
-            Assert.Equal(new[] { 60, 60, 60 }, new[] { Read(Monitor(0), GALMEREXData.VCPCodes.RED_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.GREEN_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.BLUE_GAIN) });
+            Assert.Equal(new[] { 60, 60, 60 }, Gains());
             Assert.Contains("Warmth: \nNormal", Details);
 
             Slide(Warmth, 0);
 
-            Assert.Equal(new[] { 62, 60, 58 }, new[] { Read(Monitor(0), GALMEREXData.VCPCodes.RED_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.GREEN_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.BLUE_GAIN) });
+            Assert.Equal(new[] { 62, 60, 58 }, Gains());
             Assert.Equal(0, Warmth.Value);
         }
 
@@ -86,7 +94,7 @@ namespace GALMEREX.NET.Tests
             Assert.Equal(98, Read(Monitor(0), GALMEREXData.VCPCodes.GREEN_GAIN));
             Form.TheData.RestoreSavedVCP();
 
-            Assert.Equal(new[] { 50, 99, 40 }, new[] { Read(Monitor(0), GALMEREXData.VCPCodes.RED_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.GREEN_GAIN), Read(Monitor(0), GALMEREXData.VCPCodes.BLUE_GAIN) });
+            Assert.Equal(new[] { 50, 99, 40 }, Gains());
         }
 
         [Fact]
