@@ -216,7 +216,7 @@ namespace GALMEREX.NET
             else
             {
                 // Calculate the number of lines which can be displayed in the space
-                CountData = (DisplayHgt - lbLeft.Font.Height * 3) * 2 / lbLeft.Font.Height;
+                CountData = (DisplayHgt - lbLeft.Font.Height * 3) / lbLeft.Font.Height * 2;
             }
 
             //Calculate the line to start displaying from

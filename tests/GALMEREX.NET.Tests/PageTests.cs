@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -24,16 +25,22 @@ namespace GALMEREX.NET.Tests
             Start();
             TabPage Details = Page("Details");
 
-            Assert.Contains("X Position: \n50", Texts(Details));
-            Assert.Contains("VCP(02) New Control Value = 1 (Max = 2).", Texts(Details));
-            Assert.DoesNotContain("VCP(e3)", Texts(Details));
+            string Shown = Texts(Details);
+
+            Assert.Contains("X Position: \n50", Shown);
             Assert.False(Find<Button>(Details, "Previous").Enabled);
 
-            Click(Find<Button>(Details, "Next"));
-
-            Assert.Contains("VCP(e3) EDID_CLONE = 0 (Max = 1).", Texts(Details));
-            Assert.DoesNotContain("VCP(02)", Texts(Details));
+            for (int Turn = 0; Find<Button>(Details, "Next").Enabled && Turn < 10; Turn++)
+            {
+                Click(Find<Button>(Details, "Next"));
+                Shown += "\n" + Texts(Details);
+            }
             Assert.False(Find<Button>(Details, "Next").Enabled);
+
+            // Every control once, in order, over the pages
+            string[] Lines = Shown.Split('\n').Where(Line => Line.StartsWith("VCP(")).ToArray();
+            Assert.Contains("VCP(ae) Vertical Frequency = 6000 (Max = 65535).", Lines);
+            Assert.Equal(Monitor(0).ListOfControls.Select(C => string.Format("VCP({0:x2})", C.Code)), Lines.Select(Line => Line.Substring(0, 7)));
         }
 
         [Fact]
