@@ -224,6 +224,7 @@ namespace GALMEREX.NET
             {//Truncate Longer Message
                 EDIDCoolLabel.Text = "1080p";
             }
+            PanelGraphics.Dispose();
             // Height moves down one label row, so the "EDID Mode" caption sits below the three
             // position labels.
             Height += EDIDWarmLabel.Height;

@@ -40,7 +40,7 @@ namespace GALMEREX.NET
         private Bitmap _BackgroundBuffer;
         private bool _OverrideArrowKeys;
 
-        private event System.EventHandler Scroll;
+        public event System.EventHandler Scroll;
 
         private Color _ForeOffColor = Color.Black;
 
@@ -77,6 +77,28 @@ namespace GALMEREX.NET
             MouseDown += new MouseEventHandler(OnMouseDownSlider);
             MouseUp += new MouseEventHandler(OnMouseUpSlider);
             MouseMove += new MouseEventHandler(OnMouseMoveSlider);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (disposing)
+            {
+                DisposeBackgroundBuffer();
+                _TrackerTextFormat.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// Drops the captured parent background, so the next paint captures it anew.
+        /// </summary>
+        private void DisposeBackgroundBuffer()
+        {
+            if (_BackgroundBuffer != null)
+            {
+                _BackgroundBuffer.Dispose();
+                _BackgroundBuffer = null;
+            }
         }
 
         #endregion Initializations
@@ -366,8 +388,8 @@ namespace GALMEREX.NET
                 // Control thickness is 12 px of fixed padding, one tick row if any ticks are
                 // shown, one text row if any labels are shown, and the thumb height. Example:
                 // TickStyle BottomRight, TextTickStyle BottomRight, a 13 px text height and a 16
-                // px thumb give 12+5+13+16 = 46 px. Both sides are counted only once here,
-                // although OnPaint draws both sides.
+                // px thumb give 12+5+13+16 = 46 px. Both counts the row on each side, as OnPaint
+                // draws both sides.
                 NewSize = 6 + _IndentHeight;
                 TextSize = G.MeasureString(_Maximum.ToString(), Font).Height;
 
@@ -377,7 +399,7 @@ namespace GALMEREX.NET
                 }
                 else if (_TickStyle == TickStyle.Both)
                 {
-                    NewSize += _TickLength + 1;
+                    NewSize += (_TickLength + 1) * 2;
                 }
 
                 if (_TextTickStyle == TickStyle.TopLeft || _TextTickStyle == TickStyle.BottomRight)
@@ -386,7 +408,7 @@ namespace GALMEREX.NET
                 }
                 else if (TextTickStyle == TickStyle.Both)
                 {
-                    NewSize += TextSize;
+                    NewSize += TextSize * 2;
                 }
 
                 NewSize += _TrackerSize.Height;
@@ -406,7 +428,7 @@ namespace GALMEREX.NET
                 }
                 else if (TickStyle == TickStyle.Both)
                 {
-                    NewSize += _TickLength + 1;
+                    NewSize += (_TickLength + 1) * 2;
                 }
 
                 if (_TextTickStyle == TickStyle.TopLeft || _TextTickStyle == TickStyle.BottomRight)
@@ -415,7 +437,7 @@ namespace GALMEREX.NET
                 }
                 else if (TextTickStyle == TickStyle.Both)
                 {
-                    NewSize += TextSize;
+                    NewSize += TextSize * 2;
                 }
 
                 NewSize += _TrackerSize.Height;
@@ -479,11 +501,18 @@ namespace GALMEREX.NET
 
         protected override void OnSizeChanged(EventArgs e)
         {
+            DisposeBackgroundBuffer();
             base.OnSizeChanged(e);
             // Any resize, including ones made from inside ResizeControl, re-runs the layout.
             // Setting a size equal to the current one does not raise the event again, which is
             // what stops the recursion.
             ResizeControl();
+        }
+
+        protected override void OnParentBackColorChanged(EventArgs e)
+        {
+            DisposeBackgroundBuffer();
+            base.OnParentBackColorChanged(e);
         }
 
         /// <summary>
@@ -618,20 +647,20 @@ namespace GALMEREX.NET
                             break;
 
                         case Orientation.Vertical:
-                            if ((MousePosition.Y + _TrackerSize.Width / 2) >= Height - _IndentHeight)
+                            if ((MousePosition.Y + _TrackerSize.Width - _MousePositionAtClick) >= Height - _IndentHeight)
                             {
                                 NewValue = 0;
                             }
-                            else if ((MousePosition.Y + _TrackerSize.Width / 2) <= _IndentHeight)
+                            else if ((MousePosition.Y - _MousePositionAtClick) <= _IndentHeight)
                             {
                                 NewValue = Range;
                             }
                             else
                             {
-                                // The vertical drag formula differs from the horizontal one: it
-                                // divides by the full indented height and does not subtract the
-                                // thumb size.
-                                NewValue = (int)(((float)(Height - MousePosition.Y + _TrackerSize.Width / 2 - _MousePositionAtClick - _IndentHeight)) * Range / (Height - (2 * _IndentHeight)) + 0.5);
+                                // The thumb's top edge is the cursor minus the grab offset, and
+                                // its height above the lowest position is mapped onto the same
+                                // travel span that OnPaint uses.
+                                NewValue = (int)(((float)(Height - MousePosition.Y + _MousePositionAtClick - _TrackerSize.Width - _IndentHeight)) * Range / (Height - (2 * _IndentHeight) - _TrackerSize.Width) + 0.5);
                             }
                             break;
                     }
@@ -769,13 +798,13 @@ namespace GALMEREX.NET
 
             e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
 
-            // The parent background is captured once into a buffer with the current size, and
-            // every later paint reuses it. The buffer is not rebuilt when the size or the parent's
-            // appearance changes.
+            // The parent background is captured into a buffer with the current size, and later
+            // paints reuse it until the size or the parent's background colour changes.
             if (_BackgroundBuffer == null)
             {
                 _BackgroundBuffer = new Bitmap(Width, Height);
-                PaintTransparentBackground(Graphics.FromImage(_BackgroundBuffer), ClientRectangle);
+                using (Graphics BufferGraphics = Graphics.FromImage(_BackgroundBuffer))
+                    PaintTransparentBackground(BufferGraphics, ClientRectangle);
             }
             e.Graphics.DrawImageUnscaled(_BackgroundBuffer, 0, 0);
 
@@ -968,6 +997,21 @@ namespace GALMEREX.NET
 
             // The track is split into two segments, one on each side of the thumb circle, so the
             // line is not drawn through the circle.
+            if (_Orientation == Orientation.Vertical)
+            {
+                if (TrackerRect.Top > DrawRect.Top)
+                {
+                    g.DrawLine(FrPen, (DrawRect.Left + DrawRect.Right) / (float)2, DrawRect.Top, (DrawRect.Left + DrawRect.Right) / (float)2, TrackerRect.Top);
+                }
+
+                if (TrackerRect.Bottom < DrawRect.Bottom)
+                {
+                    g.DrawLine(FrPen, (DrawRect.Left + DrawRect.Right) / (float)2, TrackerRect.Bottom, (DrawRect.Left + DrawRect.Right) / (float)2, DrawRect.Bottom);
+                }
+                FrPen.Dispose();
+                return;
+            }
+
             if (TrackerRect.Left > _TrackerRect.Width / (float)2)
             {
                 g.DrawLine(FrPen, DrawRect.Left, (DrawRect.Top + DrawRect.Bottom) / (float)2, TrackerRect.Left, (DrawRect.Top + DrawRect.Bottom) / (float)2);
@@ -977,6 +1021,7 @@ namespace GALMEREX.NET
             {
                 g.DrawLine(FrPen, TrackerRect.Right, (DrawRect.Top + DrawRect.Bottom) / (float)2, DrawRect.Right, (DrawRect.Top + DrawRect.Bottom) / (float)2);
             }
+            FrPen.Dispose();
         }
 
         private void DrawTracker(Graphics g)
@@ -991,6 +1036,8 @@ namespace GALMEREX.NET
             // The value text is centred at the middle of the layout rect, offset 2 px left and 1
             // px up, using the centred, non-wrapping format.
             g.DrawString(str, Font, StrBrush, (_TrackerRect.Left + _TrackerRect.Right) / (float)2 - 2, _TrackerRect.Top + _TrackerRect.Height / (float)2 - 1, _TrackerTextFormat);
+            FrPen.Dispose();
+            StrBrush.Dispose();
         }
 
         private void DrawTickTextLine(Graphics g, RectangleF ElementRect)
@@ -1002,6 +1049,7 @@ namespace GALMEREX.NET
 
             if (Range == 0)
             {
+                StrBrush.Dispose();
                 return;
             }
 
@@ -1043,6 +1091,7 @@ namespace GALMEREX.NET
                 str = System.Convert.ToString(_Maximum, 10);
                 g.DrawString(str, Font, StrBrush, ElementRect.Left + ElementRect.Width / (float)2, ElementRect.Top, _TrackerTextFormat);
             }
+            StrBrush.Dispose();
         }
 
         private void DrawTickLine(Graphics g, RectangleF ElementRect)
@@ -1053,6 +1102,7 @@ namespace GALMEREX.NET
 
             if (Range == 0)
             {
+                FrPen.Dispose();
                 return;
             }
 
@@ -1084,6 +1134,7 @@ namespace GALMEREX.NET
 
                 g.DrawLine(FrPen, ElementRect.Left, ElementRect.Top, ElementRect.Right, ElementRect.Top);
             }
+            FrPen.Dispose();
         }
 
         private void DrawBorder(Graphics g)

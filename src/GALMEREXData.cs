@@ -76,6 +76,9 @@ namespace GALMEREX.NET
         ResourceManager rm = new ResourceManager("GALMEREX.NET.Properties.Resources", Assembly.GetExecutingAssembly());
 
         List<WinMonitors.Control> LastSetVCP = new List<WinMonitors.Control>();
+        // The inactivity thread restores the undo list while the UI thread writes, commits or
+        // scans, so the undo list and the monitor lists change only under this lock.
+        readonly object DataLock = new object();
 
         public List<WinMonitors.Monitor> ListOfMonitors = new List<WinMonitors.Monitor>();
         public List<WinMonitors.PhysicalMonitor> ListOfPhysicalMonitors = new List<WinMonitors.PhysicalMonitor>();
@@ -103,10 +106,13 @@ namespace GALMEREX.NET
 
         public void ClearData()
         {
-            if (ListOfMonitors != null)
-                ListOfMonitors.Clear();
-            if (ListOfPhysicalMonitors != null)
-                ListOfPhysicalMonitors.Clear();
+            lock (DataLock)
+            {
+                if (ListOfMonitors != null)
+                    ListOfMonitors.Clear();
+                if (ListOfPhysicalMonitors != null)
+                    ListOfPhysicalMonitors.Clear();
+            }
         }
 
         public bool ThereAreDVAChanges()
@@ -123,8 +129,11 @@ namespace GALMEREX.NET
         /// </summary>
         public void RegisterActivity()
         {
-            LastSetVCP.Clear();
-            TimeOfLastActivity = DateTime.MinValue;
+            lock (DataLock)
+            {
+                LastSetVCP.Clear();
+                TimeOfLastActivity = DateTime.MinValue;
+            }
         }
 
         /// <summary>
@@ -294,7 +303,10 @@ namespace GALMEREX.NET
 
         public void ScanMonitors()
         {
-            WinMonitors.EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero, TheMonitorEnumDelegate, IntPtr.Zero);
+            lock (DataLock)
+            {
+                WinMonitors.EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero, TheMonitorEnumDelegate, IntPtr.Zero);
+            }
         }
 
         /// <summary>
@@ -462,22 +474,26 @@ namespace GALMEREX.NET
         /// </summary>
         public int SaveSetVCP(WinMonitors.PhysicalMonitor M, Byte Code, int Value, bool NewDataSet)
         {
-            if (NewDataSet)
-                LastSetVCP.Clear();
+            lock (DataLock)
+            {
+                if (NewDataSet)
+                    LastSetVCP.Clear();
 
-            int tempMin = -1, tempMax = -1;
-            GetVCPData(M.hPhysicalMonitor, Convert.ToInt32(Code), ref tempMin, ref tempMax);
-            WinMonitors.Control OldSetting = new WinMonitors.Control(M.hPhysicalMonitor, Code, tempMin, tempMax);
-            LastSetVCP.Add(OldSetting);
+                int tempMin = -1, tempMax = -1;
+                GetVCPData(M.hPhysicalMonitor, Convert.ToInt32(Code), ref tempMin, ref tempMax);
+                WinMonitors.Control OldSetting = new WinMonitors.Control(M.hPhysicalMonitor, Code, tempMin, tempMax);
+                LastSetVCP.Add(OldSetting);
 
-            // Setting the time arms the inactivity check, which asks for confirmation 5 s later.
-            TimeOfLastActivity = DateTime.Now;
+                // Setting the time arms the inactivity check, which asks for confirmation 5 s
+                // later.
+                TimeOfLastActivity = DateTime.Now;
 
-            if (IsDVA(M))
-                M.HasChanged = true;
+                if (IsDVA(M))
+                    M.HasChanged = true;
             
-            SetVCPData(M.hPhysicalMonitor, Code, Value);
-            return UpdateExistingControl(M, Code, Value);
+                SetVCPData(M.hPhysicalMonitor, Code, Value);
+                return UpdateExistingControl(M, Code, Value);
+            }
         }
 
         /// <summary>
@@ -501,15 +517,18 @@ namespace GALMEREX.NET
 
         public void RestoreSavedVCP()
         {
-            // Undo runs in reverse order, so a code changed twice in one group ends at its oldest
-            // saved value.
-            for (int i = LastSetVCP.Count-1; i >= 0; i--)
+            lock (DataLock)
             {
-                WinMonitors.Control OldSetting = LastSetVCP[i];
-                SetVCPData(OldSetting.Monitor, Convert.ToByte(OldSetting.Code), OldSetting.Value);
-                FindMonitorAndUpdateExistingControl(OldSetting.Monitor, Convert.ToByte(OldSetting.Code), OldSetting.Value);
+                // Undo runs in reverse order, so a code changed twice in one group ends at its
+                // oldest saved value.
+                for (int i = LastSetVCP.Count-1; i >= 0; i--)
+                {
+                    WinMonitors.Control OldSetting = LastSetVCP[i];
+                    SetVCPData(OldSetting.Monitor, Convert.ToByte(OldSetting.Code), OldSetting.Value);
+                    FindMonitorAndUpdateExistingControl(OldSetting.Monitor, Convert.ToByte(OldSetting.Code), OldSetting.Value);
+                }
+                RegisterActivity();
             }
-            RegisterActivity();
         }
 
         public int FindMonitorAndUpdateExistingControl(IntPtr Monitor, Byte Code, int Value)
@@ -610,9 +629,9 @@ namespace GALMEREX.NET
                         int _MAX_VALUE_LENGTH = 1024;
                         StringBuilder valueName = new StringBuilder(_MAX_VALUE_LENGTH);
                         int valueNameCapacity = _MAX_VALUE_LENGTH;
-                        // Only the first 128 bytes of each value are read, the size of a base EDID
-                        // block, which is all ParseEDID indexes.
-                        int bufferCapacity = 128;
+                        // The buffer holds a base EDID block and the 255 extension blocks that
+                        // byte 126 can count; ParseEDID indexes only the base block.
+                        int bufferCapacity = 128 * 256;
                         byte[] buffer = new byte[bufferCapacity];
 
                         lRet = WinMonitors.RegEnumValue(edidKey, j++, valueName, ref valueNameCapacity, IntPtr.Zero, ref cValueName, buffer, ref bufferCapacity);
@@ -631,6 +650,7 @@ namespace GALMEREX.NET
                         ParseEDID(buffer, MonitorID);
                     }
                     while (lRet != 259/*ERROR.ERROR_NO_MORE_ITEMS*/);
+                    WinMonitors.RegCloseKey(edidKey);
                 }
                 else
                 {
@@ -658,7 +678,7 @@ namespace GALMEREX.NET
 
             string TmpWeek, TmpDate;
             string[] AspectRatio = { "16:10", "4:3", "5:4", "16:9" };
-            string[] FlagStereo = { "No stereo", "No stereo", "Field sequential stereo, sync=1 is right image", "Field sequential stereo, sync=1 is left image", "2-way interleaved stereo, even lines are right image", "2-way interleaved stereo, even lines are left image", "4-way interleaved stereo", "Side-by-side interleaved stereo" };
+            string[] FlagStereo = { "No stereo", "No stereo", "Field sequential stereo, sync=1 is right image", "2-way interleaved stereo, even lines are right image", "Field sequential stereo, sync=1 is left image", "2-way interleaved stereo, even lines are left image", "4-way interleaved stereo", "Side-by-side interleaved stereo" };
             string[] FlagSignal = { "Analog composite", "Bipolar analog composite", "Digital composite", "Digital separate" };
 
             EDIDInfo[NextMonitor].Name = "";

@@ -157,6 +157,7 @@ namespace GALMEREX.NET {
 
             buttonText = "Next";
             h = Convert.ToInt32(g.MeasureString(buttonText, _BackgroundControl.TextFont).Height) * 3 / 2;
+            g.Dispose();
             MonitorsDownButton = new Button() {
                 Height = h,
                 TextAlign = ContentAlignment.MiddleCenter,
@@ -272,6 +273,7 @@ namespace GALMEREX.NET {
             if (MonitorMenu != null)
             {
                 AvailableItemCount = ItemCount;
+                UseButtons = false;
                 if (ItemCount < MonitorMenu.Count)
                 {
                     UseButtons = true;
@@ -322,9 +324,9 @@ namespace GALMEREX.NET {
                         {
                             int maxWidth = r.Width - P.Right-40;
 
-                            // This overwrites the label's Text, so every later relayout truncates
-                            // the already shortened text rather than the full monitor name.
-                            m.Text = TruncateTextToSpace(m.Text, maxWidth, _MenuFont);
+                            // The full text is kept in AccessibleName, so each relayout shortens it
+                            // afresh.
+                            m.Text = TruncateTextToSpace(m.AccessibleName, maxWidth, _MenuFont);
                         }
 
                         // A separator is drawn under each shown item except the last monitor in
@@ -406,6 +408,7 @@ namespace GALMEREX.NET {
                     Controls.Remove(item);
                 }
                 MonitorMenu.Clear();
+                FirstItem = 0;
             }
             // Monitor numbering shown to the user starts at 1.
             int cntr = 1;
@@ -420,6 +423,7 @@ namespace GALMEREX.NET {
                     Visible = true,
                     Tag = m
                 };
+                a.AccessibleName = a.Text;
                 a.Click += _ShowTab;
                 MonitorMenu.Add(a);
                 Controls.Add(a);

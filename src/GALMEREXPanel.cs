@@ -115,6 +115,7 @@ namespace GALMEREX.NET
 				}
 				Text = Text + Truncator;
 			}
+			g.Dispose();
 
 			return Text;
 		}
@@ -155,7 +156,8 @@ namespace GALMEREX.NET
 			if (_BackgroundBuffer == null)
 			{
 				_BackgroundBuffer = new Bitmap(this.Width, this.Height);
-				PaintTransparentBackground(Graphics.FromImage(_BackgroundBuffer), this.ClientRectangle);
+				using (Graphics BufferGraphics = Graphics.FromImage(_BackgroundBuffer))
+					PaintTransparentBackground(BufferGraphics, this.ClientRectangle);
 			}
 
 			try
@@ -166,7 +168,8 @@ namespace GALMEREX.NET
 			{
 				// In case the buffer was disposed or the size has changed
 				_BackgroundBuffer = new Bitmap(this.Width, this.Height);
-				PaintTransparentBackground(Graphics.FromImage(_BackgroundBuffer), this.ClientRectangle);
+				using (Graphics BufferGraphics = Graphics.FromImage(_BackgroundBuffer))
+					PaintTransparentBackground(BufferGraphics, this.ClientRectangle);
 				ScreenGraphics.DrawImageUnscaled(_BackgroundBuffer, 0, 0);
 			}
 
@@ -253,6 +256,8 @@ namespace GALMEREX.NET
 						ScreenGraphics.DrawLines(LinePen, polyPoints);
 						break;
 				}
+				LinePen.Dispose();
+				FillBrush.Dispose();
 			}
 
 			// Then the lines
@@ -260,6 +265,7 @@ namespace GALMEREX.NET
 			{
 				Pen LinePen = new Pen(_Colour, 1.0f);
 				ScreenGraphics.DrawLine(LinePen, 0, value, Width - Gap - (Thickness/2), value);
+				LinePen.Dispose();
 			}
 
 			// Then the edge points
@@ -269,6 +275,7 @@ namespace GALMEREX.NET
 				// Menu lines stop further from the right than the plain lines, at three times the
 				// gap.
 				ScreenGraphics.DrawLine(LinePen,edgepoint.X, edgepoint.Y, Width - (Gap*3) - (Thickness/2), edgepoint.Y);
+				LinePen.Dispose();
 			}
 		}
 

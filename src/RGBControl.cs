@@ -217,6 +217,7 @@ namespace GALMEREX.NET
             {
                 RGBCoolLabel.Text = "Cool";
             }
+            G.Dispose();
 
             Y = Y + RGBWarmLabel.Height;
             RGBLabel.Location = new Point(ControlSpacing, Y);

@@ -21,6 +21,9 @@ namespace GALMEREX.NET
             // MessageBox.Show because Show blocks until the box closes.
             _timeoutTimer = new System.Threading.Timer(OnTimerElapsed, null, timeout, Timeout.Infinite);
             _result = MessageBox.Show(text, caption, MessageBoxButtons.OKCancel);
+            // A box closed before the timeout cancels its timer, which would otherwise close a
+            // later window with the same caption.
+            _timeoutTimer.Dispose();
         }
 
         public static DialogResult Show(string text, string caption, int timeout)
@@ -30,7 +33,7 @@ namespace GALMEREX.NET
 
         /// <summary>
         /// Runs on a thread-pool thread, not the UI thread, so it only posts WM_CLOSE to the window
-        /// handle. When the box has already closed, FindWindow returns zero and nothing is sent.
+        /// handle. A box closed before the timeout has disposed the timer, so this does not run.
         /// </summary>
         void OnTimerElapsed(object state)
         {

@@ -348,13 +348,18 @@ namespace GALMEREX.NET
                 Brush WindowColourBrush = new SolidBrush(_TabBackColour);
                 // The fill alpha of 220 lets some of the parent show through.
                 _TabsBackgroundGraphics.FillRectangle(WindowColourBrush, ClientRectangle);
+                WindowColourBrush.Dispose();
                 
 
           
-                // Draw border of the total control
-                DrawTabControlFrame(_TabsBackgroundGraphics);
+                // Draw border of the total control; the frame and the page border are placed by
+                // the first tab and page, so there are none without pages.
+                if (TabCount > 0)
+                {
+                    DrawTabControlFrame(_TabsBackgroundGraphics);
 
-                DrawBorderHack(_TabsBackgroundGraphics, false);
+                    DrawBorderHack(_TabsBackgroundGraphics, false);
+                }
 
 
                 if (TabCount > 0)
@@ -435,7 +440,10 @@ namespace GALMEREX.NET
         
             Rectangle Bounds = GetTabTextRect(Index);
             Brush Fill = new SolidBrush(SelectedIndex == Index ? TextColorSelected : TextColor);
-            Graphics.DrawString(TabPages[Index].Text, Font, Fill, Bounds, GetStringFormat());
+            StringFormat Format = GetStringFormat();
+            Graphics.DrawString(TabPages[Index].Text, Font, Fill, Bounds, Format);
+            Format.Dispose();
+            Fill.Dispose();
         }
         private void DrawTabBorder(int Index, Graphics Graphics)
         {
@@ -443,7 +451,8 @@ namespace GALMEREX.NET
             Pen Pen = new Pen(Index == SelectedIndex ? _BorderColorSelected : _BorderColor, BorderThickness);
             Pen.StartCap = LineCap.Round;
             Graphics.DrawPath(Pen, Border);
-
+            Pen.Dispose();
+            Border.Dispose();
         }
 
         /// <summary>
@@ -482,6 +491,9 @@ namespace GALMEREX.NET
                     Graphics.DrawLine(Pen, xAdjust, 0, xAdjust, TabRect.Bottom + xAdjust);
                 }
             }
+            Pen.Dispose();
+            ClearerPen.Dispose();
+            Border.Dispose();
             Graphics.SmoothingMode = SmoothingMode.AntiAlias;
         }
 
@@ -493,6 +505,8 @@ namespace GALMEREX.NET
             Pen.StartCap = LineCap.Round;
             AddTabOutsideline(BorderOutline);
             Graphics.DrawPath(Pen, BorderOutline);
+            Pen.Dispose();
+            BorderOutline.Dispose();
 
 
 
@@ -591,6 +605,7 @@ namespace GALMEREX.NET
             }
 
 
+            Background.Dispose();
             // Return text bounds
             return TextBounds;
         }
@@ -693,6 +708,7 @@ namespace GALMEREX.NET
                 Test.AddLine(Left, Top, TabLeft, Top);
                 // The second segment goes in as its own figure so it isn't joined to the first.
                 Path.AddPath(Test, false);
+                Test.Dispose();
                 return;
             }
 
@@ -707,6 +723,7 @@ namespace GALMEREX.NET
                 GraphicsPath Test = new GraphicsPath();
                 Test.AddLine(Left, Top, SelectedTabLeft, Top);
                 Path.AddPath(Test, false);
+                Test.Dispose();
 
 
 
@@ -718,6 +735,7 @@ namespace GALMEREX.NET
                     Test = new GraphicsPath();
                     Test.AddLine(SelectedTabRight, Top, TabLeft, Top);
                     Path.AddPath(Test, false);
+                    Test.Dispose();
                 }
 
             }
@@ -735,11 +753,13 @@ namespace GALMEREX.NET
                 GraphicsPath Test = new GraphicsPath();
                 Test.AddLine(SelectedTabRight, Top, Right, Top);
                 Path.AddPath(Test, false);
+                Test.Dispose();
 
                 // Draw the line to the current tabs left
                 Test = new GraphicsPath();
                 Test.AddLine(Left, Top, TabLeft, Top);
                 Path.AddPath(Test, false);
+                Test.Dispose();
             }
 
         }
@@ -766,6 +786,7 @@ namespace GALMEREX.NET
                 Second.AddLine(-xAdjust, _Spike - _SpikeSize - _BorderThickness, _BorderThickness + xAdjust, _Spike - _SpikeSize + _BorderThickness);
 
                 Answer.AddPath(Second, false);
+                Second.Dispose();
             }
             else
             {
@@ -790,6 +811,7 @@ namespace GALMEREX.NET
                 Second.AddLine(Left + xAdjust, _Spike - _SpikeSize + xAdjust, Left, _Spike - _SpikeSize);
                 Second.AddLine(Left, _Spike - _SpikeSize, Left, Top);
                 Answer.AddPath(Second, false);
+                Second.Dispose();
             }
 
             return Answer;
@@ -814,6 +836,7 @@ namespace GALMEREX.NET
             Temp.AddLine(Left, Top, Right, Top);
             Temp.AddLine(Right, Top, Right, Bottom);
             Path.AddPath(Temp, false);
+            Temp.Dispose();
         }
         #endregion
 

@@ -152,6 +152,7 @@ namespace GALMEREX.NET
                 int overlap = 4;
                 SolidBrush Brush = new SolidBrush(_FillColour);
                 _PageBackgroundGraphics.FillRectangle(Brush, ClientRectangle);
+                Brush.Dispose();
                 Rectangle r = DisplayRectangle;
                 r.Inflate(-10, -10);
                 r.X += overlap / 2;
@@ -205,6 +206,7 @@ namespace GALMEREX.NET
             Points.Add(new Point(r.Left + Spike, _Spike));
             Points.Add(new Point(r.Left, _Spike - Spike));
             Graphics.FillPolygon(FillBrush, Points.ToArray());
+            FillBrush.Dispose();
 
             // The vertical edge lines above and below the pointer are added only when the page is
             // expanded and the pointer lies below the top. They stop short of the triangle by the
@@ -213,6 +215,7 @@ namespace GALMEREX.NET
             {
                 midpath.AddLine(r.Left, r.Bottom - tabOffset, r.Left, _Spike + Spike - tabOffset);
                 path.AddPath(midpath, false);
+                midpath.Dispose();
                 midpath = new GraphicsPath();
                 midpath.AddLine(r.Left, _Spike - Spike + tabOffset, r.Left, r.Top - tabOffset);
                 path.AddPath(midpath, false);
@@ -222,6 +225,8 @@ namespace GALMEREX.NET
                 Pen.StartCap = LineCap.Round;
                 Graphics.DrawPath(Pen, path);
             }
+            midpath.Dispose();
+            path.Dispose();
         }
 
         /// <summary>
@@ -252,7 +257,7 @@ namespace GALMEREX.NET
                 Graphics.Clear(Color.Transparent);
                 // The clip rectangle is moved into the background control's coordinates to match
                 // the translated origin.
-                ClipRect.Offset(Location);
+                ClipRect.Offset(Parent.Location.X + Location.X, Parent.Location.Y + Location.Y);
                 Graphics.TranslateTransform(-Parent.Location.X - Location.X, -Parent.Location.Y - Location.Y);
                 PaintEventArgs E = new PaintEventArgs(Graphics, ClipRect);
                 // The saved graphics state is restored even if the background painting throws, so
@@ -264,7 +269,7 @@ namespace GALMEREX.NET
                 }
                 finally
                 {
-                    ClipRect.Offset(-Location.X, -Location.Y);
+                    ClipRect.Offset(-Parent.Location.X - Location.X, -Parent.Location.Y - Location.Y);
                     Graphics.Restore(Gs);
                 }
             }
@@ -346,6 +351,7 @@ namespace GALMEREX.NET
             Graphics Graphics = CreateGraphics();
             int LabelHeight = _BackgroundControl.TextFont.Height;
             int TextLength = Convert.ToInt32(Graphics.MeasureString(Title, _BackgroundControl.TextFont).Width);
+            Graphics.Dispose();
             System.Windows.Forms.Label Label = new System.Windows.Forms.Label()
             {
                 Location = new Point(_XPosition, YPosition),
@@ -368,6 +374,7 @@ namespace GALMEREX.NET
             // The height is measured with wrapping at the field width, plus 35 pixels of headroom.
             // The caller's position advances by the box's actual height after it is created.
             int TextFieldHeight = Convert.ToInt32(Graphics.MeasureString(Title, _BackgroundControl.TextFont, TextFieldWidth).Height) + 35;
+            Graphics.Dispose();
 
             System.Windows.Forms.RichTextBox TextBox = new System.Windows.Forms.RichTextBox()
             {
@@ -476,7 +483,8 @@ namespace GALMEREX.NET
         protected void AddButton(PhysicalMonitor Monitor, string Title, ref int YPosition, ButtonType Type, EventHandler Handler)
         {
             int LabelHeight = _BackgroundControl.TextFont.Height;
-            LabelHeight = Convert.ToInt32(CreateGraphics().MeasureString(Title, _BackgroundControl.TextFont).Height);
+            using (Graphics Graphics = CreateGraphics())
+                LabelHeight = Convert.ToInt32(Graphics.MeasureString(Title, _BackgroundControl.TextFont).Height);
             System.Windows.Forms.Button Button = new System.Windows.Forms.Button()
             {
                 Location = new Point(_XPosition, YPosition),
@@ -517,7 +525,8 @@ namespace GALMEREX.NET
         protected void AddButtonPair(PhysicalMonitor Monitor, ref int YPosition, string Title1, ButtonType Type1, EventHandler Handler1, string Title2, ButtonType Type2, EventHandler Handler2)
         {
             int LabelHeight = _BackgroundControl.TextFont.Height;
-            LabelHeight = Convert.ToInt32(CreateGraphics().MeasureString(Title1, _BackgroundControl.TextFont).Height);
+            using (Graphics Graphics = CreateGraphics())
+                LabelHeight = Convert.ToInt32(Graphics.MeasureString(Title1, _BackgroundControl.TextFont).Height);
             System.Windows.Forms.Button Button1 = new System.Windows.Forms.Button()
             {
                 Location = new Point(_XPosition, YPosition),
@@ -647,6 +656,7 @@ namespace GALMEREX.NET
             int LabelWidth = Convert.ToInt32(Graphics.MeasureString(LabelTitle, _BackgroundControl.TextFont).Width * 10f / 9f);
 
             int ButtonHeight = Convert.ToInt32(Graphics.MeasureString(ButtonTitle, _BackgroundControl.TextFont).Height * 3f / 2f);
+            Graphics.Dispose();
             int ButtonWidth = Button.Width * 10 / 9;
 
             // This is the vertical offset that centres the label on the button. For example, a

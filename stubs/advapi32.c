@@ -1,6 +1,6 @@
 /* Stand-in for Windows' advapi32.dll (registry) under Mono: the registry key of a simulated
-   monitor's device (sim.h) holds one value, "EDID", when the monitor has an EDID. Calls return
-   a Win32 error code. */
+   monitor's device (sim.h) holds one value, "EDID", when the monitor has an EDID (128 or 256
+   bytes). Calls return a Win32 error code. */
 #include <string.h>
 #include "sim.h"
 
@@ -18,7 +18,7 @@ int32_t RegEnumValue(void *hKey, int32_t index, char *name, int32_t *nameLen, vo
     if (i < 0)
         return ERROR_INVALID_HANDLE;
     SimMonitor *m = &s->mon[i];
-    if (index != 0 || m->edid_len != 128)
+    if (index != 0 || m->edid_len == 0)
         return ERROR_NO_MORE_ITEMS;
     if (!name || !nameLen || *nameLen < 5)
         return ERROR_MORE_DATA;
@@ -26,14 +26,20 @@ int32_t RegEnumValue(void *hKey, int32_t index, char *name, int32_t *nameLen, vo
     *nameLen = 4;
     if (type)
         *type = REG_BINARY;
-    if (data && (!dataLen || *dataLen < 128)) {
+    if (data && (!dataLen || *dataLen < m->edid_len)) {
         if (dataLen)
-            *dataLen = 128;
+            *dataLen = m->edid_len;
         return ERROR_MORE_DATA;
     }
     if (data)
-        memcpy(data, m->edid, 128);
+        memcpy(data, m->edid, m->edid_len);
     if (dataLen)
-        *dataLen = 128;
+        *dataLen = m->edid_len;
     return ERROR_SUCCESS;
+}
+
+int32_t RegCloseKey(void *hKey)
+{
+    Sim *s = sim_get();
+    return sim_index(hKey, SIM_HKEY, s->nmonitors) < 0 ? ERROR_INVALID_HANDLE : ERROR_SUCCESS;
 }

@@ -102,8 +102,8 @@ static void load(const char *path)
             for (char *p = arg; *p; p++) {
                 if (isspace((unsigned char)*p))
                     continue;
-                if (hexval(*p) < 0 || hexval(p[1]) < 0 || m->edid_len == 128) {
-                    warn(path, n, "edid: expected 256 hex digits in all");
+                if (hexval(*p) < 0 || hexval(p[1]) < 0 || m->edid_len == 256) {
+                    warn(path, n, "edid: expected 256 or 512 hex digits in all");
                     break;
                 }
                 m->edid[m->edid_len++] = hexval(*p) << 4 | hexval(p[1]);
@@ -116,8 +116,8 @@ static void load(const char *path)
     free(buf);
     fclose(f);
     for (int i = 0; i < sim.nmonitors; i++)
-        if (sim.mon[i].edid_len != 128 && sim.mon[i].edid_len != 0) {
-            fprintf(stderr, "%s: monitor \"%s\": EDID is not 128 bytes, ignored\n",
+        if (sim.mon[i].edid_len % 128) {
+            fprintf(stderr, "%s: monitor \"%s\": EDID is not 128 or 256 bytes, ignored\n",
                     path, sim.mon[i].desc);
             sim.mon[i].edid_len = 0;
         }

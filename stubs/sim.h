@@ -16,8 +16,8 @@ typedef struct {
     uint8_t has[256];            /* has[code] != 0: the monitor has this VCP code */
     int32_t cur[256], max[256];  /* current value and maximum of each code */
     int32_t init[256];           /* value from the file, for restore factory defaults */
-    uint8_t edid[128];
-    int edid_len;                /* 128 = has an EDID, 0 = none */
+    uint8_t edid[256];
+    int edid_len;                /* 128, or 256 with an extension block; 0 = no EDID */
 } SimMonitor;
 
 typedef struct {

@@ -156,6 +156,12 @@ namespace GALMEREX.NET.Tests
 
             Click(Previous);
             Assert.True(Next.Enabled);
+
+            // A scan that finds fewer monitors shows them all from the first, with no buttons
+            UseMonitors();
+            Click(Find<Label>(Menu, "Monitors"));
+            Assert.True(Find<Label>(Menu, "1: WelveNix DVA").Visible);
+            Assert.False(Next.Visible);
         }
     }
 }

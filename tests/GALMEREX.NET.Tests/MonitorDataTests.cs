@@ -93,7 +93,9 @@ namespace GALMEREX.NET.Tests
                 Assert.Contains("Manufacturer 3-digit code: WLX.", Lines);
                 Assert.Contains("Horizontal Active: 1920 pixels.", Lines);
                 Assert.Contains("Max pixel clock: 170MHz.", Lines);
+                // Its registry EDID has an extension block, so it is 256 bytes long
                 Assert.Contains("for Ordinary LCD Monitor.", string.Join("", Data.EDIDInfo[1].Data));
+                Assert.Contains("There are 1 extension blocks.", string.Join("", Data.EDIDInfo[1].Data));
             });
         }
     }

@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -51,6 +52,12 @@ namespace GALMEREX.NET.Tests
             Click(Find<Label>(Part<Control>("MenuPanel"), "3: Legacy VGA Display"));
 
             Assert.Contains("GALMEREX/CI is not supported for this monitor - all controls will be disabled.", Texts(Page("Details")));
+
+            // The form's background behind the page's fill reaches every corner of the page
+            TabPage Details = Page("Details");
+            Bitmap Shot = new Bitmap(Details.Width, Details.Height);
+            Details.DrawToBitmap(Shot, new Rectangle(Point.Empty, Details.Size));
+            Assert.Equal(Shot.GetPixel(10, 10), Shot.GetPixel(Details.Width - 10, Details.Height - 10));
         }
 
         [Fact]
