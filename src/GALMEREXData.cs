@@ -640,8 +640,10 @@ namespace GALMEREX.NET
                         // when RegEnumValue reports no more items.
                         if (lRet != 0) continue;
 
-                        StringBuilder rawArray = new StringBuilder(buffer.Length * 2);
-                        foreach (byte b in buffer)
+                        // bufferCapacity now holds the length of the value read, so only its bytes
+                        // are dumped, not the whole buffer.
+                        StringBuilder rawArray = new StringBuilder(bufferCapacity * 2);
+                        foreach (byte b in buffer.Take(bufferCapacity))
                             rawArray.AppendFormat("{0:x2}", b);
 
                         // A new EDIDInfo slot must exist before ParseEDID, because ParseEDID
